@@ -1,0 +1,13 @@
+namespace Lantedor.Media.Common
+{
+    /// <summary>
+    /// Not serializable.
+    /// </summary>
+    public interface IStreamAdditionalInfo
+    {
+        /// <summary>
+        /// Kind tells which StreamAdditionalInfoKind variant this info carries.
+        /// </summary>
+        StreamAdditionalInfoKind Kind { get; }
+    }
+}
