@@ -23,7 +23,7 @@ namespace Lantedor.Media.Common
         /// <summary>
         /// Is this decoder selected.
         /// </summary>
-        public bool IsSelected => DecisionLog.Decision == DecoderAllocationDecision.Keep
+        public bool IsSelected => DecisionLog.Decision == DecoderAllocationDecision.Accepted
                                || DecisionLog.Decision == DecoderAllocationDecision.Fallback;
 
         /// <summary>

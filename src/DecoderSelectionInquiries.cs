@@ -35,7 +35,7 @@ namespace Lantedor.Media.Common
         /// </summary>
         public void AddDecision(DecoderSelectionDecision selection)
         {
-            // Order matters: SelectedDecoderType takes the last selected entry, so a later Keep or
+            // Order matters: SelectedDecoderType takes the last selected entry, so a later Accepted or
             // Fallback wins over an earlier one.
             m_decisions.Add(selection);
         }

@@ -195,13 +195,4 @@ namespace Lantedor.Media.Common
             public int StreamAdditionalInfoLength;
         }
     }
-
-    [NetExport]
-    public interface IEncodedFrame : ISinkData, IGopContent, IGenerationData, IExtendedBinarySerializable
-    {
-        IBuffer Buffer { get; }
-        EncodingFormatInfo EncodingInfo { get; }
-        IStreamAdditionalInfo AdditionalInfo { get; }
-        bool IsFrameHidden { get; set; }
-    }
 }

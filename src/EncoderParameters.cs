@@ -215,11 +215,11 @@ namespace Lantedor.Media.Common
 
     
     /// <summary>
-    /// Relies on the enum order: video values lie strictly between Unknown and NonVideoStartId.
+    /// Relies on the enum order: video values lie strictly between None and NonVideoStartId.
     /// </summary>
     public static bool IsVideo(this EncodingType type)
     {
-      return type > EncodingType.Unknown && type < EncodingType.NonVideoStartId;
+      return type > EncodingType.None && type < EncodingType.NonVideoStartId;
     }
 
     public static bool IsAudio(this EncodingType type)
@@ -230,9 +230,9 @@ namespace Lantedor.Media.Common
 
     public static bool IsMetadata(this EncodingType type)
     {
-      // Anything not Unknown and outside the video and audio ranges counts as metadata, so a new
+      // Anything not None and outside the video and audio ranges counts as metadata, so a new
       // enum value lands here unless placed in one of those ranges.
-      return type != EncodingType.Unknown && !type.IsVideo() && !type.IsAudio();
+      return type != EncodingType.None && !type.IsVideo() && !type.IsAudio();
     }
 
     public static bool IsVideoSupportedByMp4Format(this EncodingType type)

@@ -4,6 +4,7 @@ using Lantedor.Memory;
 
 namespace Lantedor.Media.Common
 {
+    [NetExport]
     public interface IEncodedFrame : ISinkData, IExtendedBinarySerializable
     {
         IBuffer Buffer { get; }

@@ -3,6 +3,7 @@ namespace Lantedor.Media.Common
     /// <summary>
     /// Not serializable.
     /// </summary>
+    [NetExport]
     public interface IStreamAdditionalInfo
     {
         /// <summary>

@@ -60,7 +60,8 @@ namespace Lantedor.Media.Common
         QuickSync,
         Omnicast,
         AvCodec,
-        AvCodecH263
+        AvCodecH263,
+        All
     }
 
     [DataContract]
@@ -170,12 +171,15 @@ namespace Lantedor.Media.Common
         Hevc,
         Mpeg2,
         Mxpeg,
+        Mjpeg2000,
+        NonVideoStartId,
         MpegAudio,
         G711,
         G721,
         Aac,
         AdpcmMs,
         Pcm,
+        AudioVideoEndId,
         Overlay,
         EncryptionKeys,
         EncryptedData,
@@ -240,5 +244,7 @@ namespace Lantedor.Media.Common
         /// The shutdown was initiated because the dewarper failed to do its job.
         /// </summary>
         FatalDewarperFailure,
+        Refresh,
+        Destroyed,
     }
 }

@@ -4,18 +4,6 @@ using Lantedor.Serialization;
 
 namespace Lantedor.Media.Common
 {
-    /// <summary>
-    /// Contains extra information from a specific source.
-    /// </summary>
-    [NetExport]
-    public interface IStreamAdditionalInfo
-    {
-        /// <summary>
-        /// Access the additional information kind.
-        /// </summary>
-        StreamAdditionalInfoKind Kind { get; }
-    }
-
     public static class StreamAdditionalInfoExtensions
     {
         /// <summary>
@@ -99,7 +87,7 @@ namespace Lantedor.Media.Common
                 return info;
             }
 
-            if (info.Kind == StreamAdditionalInfoKind.Collection)
+            if (info.Kind == StreamAdditionalInfoKind.Aggregate)
             {
                 return ((StreamAdditionalInfoCollection)info).Content.FirstOrDefault(nested => Get(nested, kind) != null);
             }

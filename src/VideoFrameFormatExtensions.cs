@@ -43,8 +43,8 @@ namespace Lantedor.Media.Common
         /// </summary>
         public static bool IsYuv(this VideoFrameFormat format)
         {
-            // Undefined is neither RGB nor YUV.
-            return format != VideoFrameFormat.Undefined && !IsRgb(format);
+            // None is neither RGB nor YUV.
+            return format != VideoFrameFormat.None && !IsRgb(format);
         }
     }
 }

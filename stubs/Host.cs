@@ -1,0 +1,65 @@
+// Plain stand-ins for the product's dump manager and service host, a host program that is not
+// rebuilt here: no dump is captured (as with dumps disabled) and no service host is set.
+using System;
+using System.Diagnostics;
+using System.Threading.Tasks;
+
+namespace Lantedor.Diagnostics.Dump
+{
+    public sealed class DumpCreationResult
+    {
+        public bool DumpCaptured { get; }
+        public string OutputFileOrFolder { get; }
+    }
+
+    public sealed class MemoryDumpManager
+    {
+        public static MemoryDumpManager DefaultManager { get; } = new MemoryDumpManager();
+
+        public DumpCreationResult CreateDump(Process process, Exception exception)
+        {
+            return new DumpCreationResult();
+        }
+
+        public DumpCreationResult CreateDump(bool isTimeout)
+        {
+            return new DumpCreationResult();
+        }
+
+        public DumpCreationResult CreateDump(Exception exception)
+        {
+            return new DumpCreationResult();
+        }
+    }
+}
+
+namespace Lantedor.ServiceModel.Publishing.Core
+{
+    public static class GlobalServiceHost
+    {
+        public static bool IsServiceHostSet => false;
+
+        public static ServiceDomain ServiceDomain => throw new InvalidOperationException("No service host is set.");
+
+        public static ServiceHostProxy ServiceHostProxy { get; } = new ServiceHostProxy();
+    }
+
+    public sealed class ServiceDomain
+    {
+        public string ServiceDomainId { get; }
+    }
+
+    public sealed class ServiceHostProxy
+    {
+        /// <summary>
+        /// Completes at once: there is no domain to destroy.
+        /// </summary>
+        public IAsyncResult BeginDestroyServiceDomain(string serviceDomainId, AsyncCallback callback, object asyncState)
+        {
+            var completion = new TaskCompletionSource<bool>(asyncState);
+            completion.SetResult(true);
+            callback?.Invoke(completion.Task);
+            return completion.Task;
+        }
+    }
+}
