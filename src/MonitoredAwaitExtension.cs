@@ -70,6 +70,7 @@ namespace Lantedor.Media.Common
             // Task is already done, no need to bother with continous polling.
             if (task.IsCompleted)
             {
+                task.WaitOrRethrow();
                 return;
             }
 
@@ -79,11 +80,11 @@ namespace Lantedor.Media.Common
                 var stopwatch = Stopwatch.StartNew();
                 while (true)
                 {
-                    // Same pattern as the generic overload; a faulted task is returned here
-                    // without its exception being observed by this method.
+                    // Same pattern as the generic overload; a faulted or cancelled task rethrows.
                     Task waitResult = await Task.WhenAny(task, TimeProvider.Current.Delay(pollingInterval, ct));
                     if (waitResult == task)
                     {
+                        task.WaitOrRethrow();
                         return;
                     }
 

@@ -262,9 +262,8 @@ namespace Lantedor.Media.Common
             int y = point1 != -1 ? point1 / Width : 0;
             int y2 = point2 != -1 ? point2 / Width : 0;
 
-            // Rect's constructor takes x, y, width, height, so the values are passed as those four
-            // arguments in this order.
-            rect = new Rect(x, x2, y, y2);
+            // The rectangle runs from the first motion cell to the last.
+            rect = new Rect(new Point(x, y), new Point(x2, y2));
         }
 
         /// <summary>

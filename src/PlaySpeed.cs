@@ -251,7 +251,7 @@ namespace Lantedor.Media.Common
         /// <summary>
         /// Gets whether this is normal-speed.
         /// </summary>
-        public bool IsNormalSpeed => AbsoluteRealSpeed == NominalSpeedValue;
+        public bool IsNormalSpeed => AbsoluteRealSpeed == Normal.NominalSpeedValue;
 
         /// <summary>
         /// Gets whether this is live playback.

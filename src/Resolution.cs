@@ -112,7 +112,7 @@ namespace Lantedor.Media.Common
             {
                 // When this picture is narrower than the maximum, height is the limiting side;
                 // otherwise width is.
-                if (AspectRatio <= maximum.AspectRatio)
+                if (AspectRatio < maximum.AspectRatio)
                 {
                     // Nearest, not lowest, multiple: a maximum height of 1080 with multipleOf 16
                     // gives 1088, which can exceed the maximum.

@@ -89,7 +89,7 @@ namespace Lantedor.Media.Common
 
             if (info.Kind == StreamAdditionalInfoKind.Aggregate)
             {
-                return ((StreamAdditionalInfoCollection)info).Content.FirstOrDefault(nested => Get(nested, kind) != null);
+                return ((StreamAdditionalInfoCollection)info).Content.Select(nested => Get(nested, kind)).FirstOrDefault(found => found != null);
             }
 
             return null;

@@ -30,8 +30,8 @@ namespace Lantedor.Media.Common.Hardware
         {
             if (other != null && other.MaxFrameRatesAt1080PPerCard.Count == MaxFrameRatesAt1080PPerCard.Count)
             {
-                // Compares card names pairwise in enumeration order; frame rates are ignored.
-                return other.MaxFrameRatesAt1080PPerCard.Zip(MaxFrameRatesAt1080PPerCard, Tuple.Create).All(value => value.Item1.Key == value.Item2.Key);
+                // Compares card names and frame rates pairwise in enumeration order.
+                return other.MaxFrameRatesAt1080PPerCard.Zip(MaxFrameRatesAt1080PPerCard, Tuple.Create).All(value => value.Item1.Key == value.Item2.Key && value.Item1.Value == value.Item2.Value);
             }
 
             return false;

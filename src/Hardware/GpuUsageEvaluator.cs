@@ -76,7 +76,7 @@ namespace Lantedor.Media.Common.Hardware
                 // Fallback curve named "Default", applied to any GPU whose name has no
                 // render-framerate point.
                 var defaultBenchmark = new BenchmarkDataPoint(PerformanceInfoKind.NvidiaRenderFramerate, new GpuPerformanceInfo("Default",
-                    EncodingType.H264, -3.519798e-4, 3226.79487));
+                    EncodingType.H264, 3226.79487, -3.519798e-4));
                 var defaultGpuUsage = EstimateUsage(width, height, framesPerSecond, defaultBenchmark);
                 // A non-empty message marks a fallback value. Estimates from the benchmark data
                 // carry an empty message.

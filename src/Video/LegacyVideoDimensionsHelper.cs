@@ -49,8 +49,7 @@ namespace Lantedor.Media.Common.Video
                 case StreamWidthNtscPal2Cif:
                     if (streamDimensions.Height == StreamHeightNtscCif)
                     {
-                        // 640x240 gets a 1:2 picture ratio, unlike the other sizes.
-                        pixelAspectRatio = PixelAspectRatio.FromImageAspectRatio(streamDimensions, 1, 2);
+                        pixelAspectRatio = PixelAspectRatio.FromImageAspectRatio(streamDimensions, 4, 3);
                     }
                     break;
 
@@ -89,8 +88,8 @@ namespace Lantedor.Media.Common.Video
                     }
                     break;
 
-                case StreamHeightNtscCif:
-                    if (streamDimensions.Width == StreamWidthNtscPal2Cif)
+                case StreamWidthNtscPal2Cif:
+                    if (streamDimensions.Width == StreamHeightNtscCif)
                     {
                         pixelAspectRatio = PixelAspectRatio.FromImageAspectRatio(streamDimensions, 3, 4);
                     }
