@@ -31,10 +31,18 @@ namespace Lantedor.Serialization
 
         /// <summary>
         /// Creates objects without running their constructors, as a data contract serializer
-        /// does, and writes get-only auto-properties through their backing field.
+        /// does, writes get-only auto-properties through their backing field, and treats a data
+        /// contract class as an object even when it is also a collection.
         /// </summary>
         private sealed class DataContractResolver : DefaultContractResolver
         {
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                return objectType.IsClass && objectType.IsDefined(typeof(DataContractAttribute), false)
+                    ? CreateObjectContract(objectType)
+                    : base.CreateContract(objectType);
+            }
+
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var contract = base.CreateObjectContract(objectType);
