@@ -82,7 +82,7 @@ namespace Lantedor.Media.Common.Tests
             batcher.Dispose();
 
             Assert.True(left.IsDisposed);
-            Assert.Equal(0, delivered.Count);
+            Assert.Empty(delivered);
         }
 
         [Fact]
