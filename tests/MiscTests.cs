@@ -156,6 +156,8 @@ namespace Lantedor.Media.Common.Tests
                         {
                             server.GetStream().Read(chunk, 0, chunk.Length);
                         }
+
+                        Thread.Sleep(10);
                     }
                 }
 
