@@ -52,11 +52,11 @@ namespace Lantedor.Memory
                 {
                     byte[] data = m_free[index];
                     m_free.RemoveAt(index);
-                    return new PooledBuffer(this, data, owner);
+                    return new PooledBuffer(this, data);
                 }
             }
 
-            return new PooledBuffer(this, new byte[size], owner);
+            return new PooledBuffer(this, new byte[size]);
         }
 
         private void Return(byte[] data)
@@ -72,15 +72,13 @@ namespace Lantedor.Memory
             private readonly BufferPool m_pool;
             private int m_released;
 
-            public PooledBuffer(BufferPool pool, byte[] data, string owner)
+            public PooledBuffer(BufferPool pool, byte[] data)
             {
                 m_pool = pool;
                 Data = data;
-                Owner = owner;
             }
 
             public byte[] Data { get; }
-            public string Owner { get; }
             public int DataOffset { get; set; }
             public int DataSize { get; set; }
             public DateTime FrameTime { get; set; }

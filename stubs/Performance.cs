@@ -94,13 +94,10 @@ namespace Lantedor.Diagnostics.Performance
 
     public sealed class MemorySample
     {
-        public MemorySample(DateTime time, double usage)
+        public MemorySample(double usage)
         {
-            Time = time;
             Usage = usage;
         }
-
-        public DateTime Time { get; }
 
         /// <summary>
         /// The machine's memory in use, in percent.
@@ -121,7 +118,7 @@ namespace Lantedor.Diagnostics.Performance
                 .Select(line => line.Split(new[] { ' ', ':' }, StringSplitOptions.RemoveEmptyEntries))
                 .ToDictionary(parts => parts[0], parts => long.Parse(parts[1]));
             double total = info["MemTotal"];
-            var sample = new MemorySample(DateTime.UtcNow, 100.0 * (total - info["MemAvailable"]) / total);
+            var sample = new MemorySample(100.0 * (total - info["MemAvailable"]) / total);
             lock (m_samples)
             {
                 m_samples.Add(sample);

@@ -103,6 +103,16 @@ namespace Lantedor.Media.Common.Tests
         }
 
         [Fact]
+        public void OnlyTheSharedVideoSentinelPrintsAsNone()
+        {
+            var analysis = new VideoPayloadAnalysis(new VideoPayloadAnalysis(new Resolution(640, 480)) { NumRefFrames = 1 });
+
+            Assert.Equal("(none)", VideoPayloadAnalysis.None.ToString());
+            Assert.Equal("Resolution: 0x0, NumRefFrames: 0, ColorSpace: Unknown", new VideoPayloadAnalysis().ToString());
+            Assert.Equal("Resolution: 640x480, NumRefFrames: 1, ColorSpace: Unknown", analysis.ToString());
+        }
+
+        [Fact]
         public void UnreadableSideDataReleasesTheBufferAndThrows()
         {
             var pool = new BufferPool();
