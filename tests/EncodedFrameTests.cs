@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Runtime.InteropServices;
 using Lantedor.Memory;
 using Lantedor.VideoSurveillance.Common.Media;
