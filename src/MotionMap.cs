@@ -47,7 +47,11 @@ namespace Lantedor.Media.Common
 
             // Deserialized arrays are a multiple of 32 bits long, so they may be longer than Width
             // * Height; counting and rectangle code only read the first Width * Height bits.
-            set { m_bitArray = new BitArray(value.ToArray()); }
+            set
+            {
+                m_bitArray = new BitArray(value.ToArray());
+                m_totalMotionBlocks = UndefinedMotionBlocks;
+            }
         }
 
         public StreamAdditionalInfoKind Kind => StreamAdditionalInfoKind.MotionMap;

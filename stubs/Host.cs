@@ -1,7 +1,9 @@
 // Plain stand-ins for the product's dump manager and service host, a host program that is not
-// rebuilt here: no dump is captured (as with dumps disabled) and no service host is set.
+// rebuilt here: no dump is captured (as with dumps disabled) and no service host is set; the
+// service domain is this process's own, named by the process id.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace Lantedor.Diagnostics.Dump
@@ -39,13 +41,19 @@ namespace Lantedor.ServiceModel.Publishing.Core
     {
         public static bool IsServiceHostSet => false;
 
-        public static ServiceDomain ServiceDomain => throw new InvalidOperationException("No service host is set.");
+        public static ServiceDomain ServiceDomain { get; } =
+            new ServiceDomain(Process.GetCurrentProcess().Id.ToString(CultureInfo.InvariantCulture));
 
         public static ServiceHostProxy ServiceHostProxy { get; } = new ServiceHostProxy();
     }
 
     public sealed class ServiceDomain
     {
+        public ServiceDomain(string serviceDomainId)
+        {
+            ServiceDomainId = serviceDomainId;
+        }
+
         public string ServiceDomainId { get; }
     }
 

@@ -71,6 +71,7 @@ namespace Lantedor.Media.Common.Tests
             Assert.True(read.IsMotion(3, 2));
             Assert.True(read.IsMotion(9, 7));
             Assert.False(read.IsMotion(4, 2));
+            Assert.Equal(2, read.TotalMotionBlockCount);
         }
     }
 }
