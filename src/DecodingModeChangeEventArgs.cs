@@ -13,19 +13,19 @@ namespace Lantedor.Media.Common
         /// Current decoder type in use.
         /// </summary>
         [DataMember]
-        public DecoderType DecoderType { get; }
+        public DecoderType DecoderType { get; private set; }
 
         /// <summary>
         /// Current video frame format used by the decoder.
         /// </summary>
         [DataMember]
-        public VideoFrameFormat FrameFormat { get; }
+        public VideoFrameFormat FrameFormat { get; private set; }
 
         /// <summary>
         /// All inquiries made when resolving decoder selection.
         /// </summary>
         [DataMember]
-        public DecoderSelectionInquiries Inquiries { get; }
+        public DecoderSelectionInquiries Inquiries { get; private set; }
 
         /// <summary>
         /// Return true if the decoder can handle digital zoom inside its implementation, false otherwise.

@@ -22,22 +22,22 @@ namespace Lantedor.Media.Common
     public const int DefaultImageQuality = -1;
 
     [DataMember]
-    public int Bitrate { get; }
+    public int Bitrate { get; private set; }
 
     [DataMember]
-    public bool ConstantBitrate { get; }
+    public bool ConstantBitrate { get; private set; }
 
     [DataMember]
-    public int GopSize { get; }
+    public int GopSize { get; private set; }
 
     [DataMember]
-    public Resolution Resolution { get; }
+    public Resolution Resolution { get; private set; }
 
     [DataMember]
-    public int ImageQuality { get; }
+    public int ImageQuality { get; private set; }
 
     [DataMember]
-    public int TargetFrameRate { get; }
+    public int TargetFrameRate { get; private set; }
 
     /// <summary>
     /// No argument is validated; zero, negative or mismatched values are stored as given.
@@ -113,7 +113,7 @@ namespace Lantedor.Media.Common
     public static NoEncoderParameters Instance = new NoEncoderParameters();
 
     [DataMember]
-    public Resolution Resolution { get; }
+    public Resolution Resolution { get; private set; }
 
     NoEncoderParameters() : this(Resolution.Zero) { }
 

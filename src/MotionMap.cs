@@ -244,8 +244,10 @@ namespace Lantedor.Media.Common
             // find the biggest motion rectangle in the map
             int point1 = -1;
             int point2 = -1;
-            // Scans in row-major order, so point1 is the first set cell and point2 the last, not
-            // the true bounding box of all motion.
+            int column1 = int.MaxValue;
+            int column2 = -1;
+            // Scans in row-major order, so point1 is the first set cell and point2 the last, which
+            // bound the rows; the columns are the smallest and largest of any set cell.
             for (int index = 0, numberOfBlocks = TotalBlockCount; index < numberOfBlocks; index++)
             {
                 if (m_bitArray.Get(index))
@@ -256,17 +258,19 @@ namespace Lantedor.Media.Common
                     }
 
                     point2 = index;
+                    column1 = Math.Min(column1, index % Width);
+                    column2 = Math.Max(column2, index % Width);
                 }
             }
 
             // With no motion every coordinate stays 0; Width must be non-zero whenever a bit is
             // set or the division throws.
-            int x = point1 != -1 ? point1 % Width : 0;
-            int x2 = point2 != -1 ? point2 % Width : 0;
+            int x = point1 != -1 ? column1 : 0;
+            int x2 = point2 != -1 ? column2 : 0;
             int y = point1 != -1 ? point1 / Width : 0;
             int y2 = point2 != -1 ? point2 / Width : 0;
 
-            // The rectangle runs from the first motion cell to the last.
+            // The rectangle is the bounding box of all motion cells.
             rect = new Rect(new Point(x, y), new Point(x2, y2));
         }
 
@@ -365,14 +369,9 @@ namespace Lantedor.Media.Common
 
         private bool IsBitArrayEqual(BitArray otherArray)
         {
-            // Lengths must match exactly, so a deserialized map padded to 32 bits differs from a
-            // freshly sized one of the same dimensions.
-            if (m_bitArray.Length != otherArray.Length)
-            {
-                return false;
-            }
-
-            for (int i = 0; i < m_bitArray.Length; i++)
+            // Only the first Width * Height bits are compared, as the dimensions already match: a
+            // deserialized array is padded to 32 bits, and a map with a zero dimension has none.
+            for (int i = 0; i < TotalBlockCount; i++)
             {
                 if (m_bitArray.Get(i) != otherArray.Get(i))
                 {

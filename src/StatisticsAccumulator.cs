@@ -16,8 +16,8 @@ namespace Lantedor.Media.Common
         /// </summary>
         public readonly double[] RingBuffer;
         /// <summary>
-        /// Incremented before use, so the first value lands at slot 1, and after int overflow the
-        /// modulo goes negative and indexing throws.
+        /// Incremented before use, so the first value lands at slot 1; it is read as unsigned, so
+        /// after int overflow the index stays in range.
         /// </summary>
         int m_cursor;
 
@@ -43,7 +43,7 @@ namespace Lantedor.Media.Common
         {
             // Interlocked gives each concurrent writer its own slot; reads are not synchronized
             // with writes.
-            RingBuffer[Interlocked.Increment(ref m_cursor) % RingBuffer.Length] = metric;
+            RingBuffer[(uint)Interlocked.Increment(ref m_cursor) % (uint)RingBuffer.Length] = metric;
         }
 
         /// <summary>

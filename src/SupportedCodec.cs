@@ -19,7 +19,7 @@ namespace Lantedor.Media.Common
         /// Encoding parameters
         /// </summary>
         [DataMember]
-        public IEncoderParameters EncoderParameters { get; }
+        public IEncoderParameters EncoderParameters { get; private set; }
 
         /// <summary>
         /// Constructor

@@ -54,15 +54,13 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case1);
 
             /// <summary>
-            /// A null Item throws here, because GetHashCode is called on it directly, while Equals,
-            /// through EqualityComparer, accepts a null Item; do not put a Case holding null into a
-            /// hashed collection.
+            /// Hashes through EqualityComparer, as Equals compares, so a null Item hashes as 0.
             /// </summary>
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T1>.Default.GetHashCode(this.Item);
 
             /// <summary>
-            /// A null Item throws here as well, since ToString is called on it directly.
+            /// A null Item throws here, since ToString is called on it directly.
             /// </summary>
             public override string ToString()
                 => typeof(T1).Name + " { " + this.Item.ToString() + " } ";
@@ -94,7 +92,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case2);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T2>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T2).Name + " { " + this.Item.ToString() + " } ";
@@ -126,7 +124,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case3);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T3>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T3).Name + " { " + this.Item.ToString() + " } ";
@@ -158,7 +156,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case4);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T4>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T4).Name + " { " + this.Item.ToString() + " } ";
@@ -254,10 +252,10 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case1);
 
             /// <summary>
-            /// Throws when Item is null, like ToString below.
+            /// A null Item hashes as 0, although ToString below throws for it.
             /// </summary>
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T1>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T1).Name + " { " + this.Item.ToString() + " } ";
@@ -286,7 +284,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case2);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T2>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T2).Name + " { " + this.Item.ToString() + " } ";
@@ -315,7 +313,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case3);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T3>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T3).Name + " { " + this.Item.ToString() + " } ";
@@ -344,7 +342,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case4);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T4>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T4).Name + " { " + this.Item.ToString() + " } ";
@@ -373,7 +371,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case5);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T5>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T5).Name + " { " + this.Item.ToString() + " } ";
@@ -453,10 +451,10 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case1);
 
             /// <summary>
-            /// Throws when Item is null, like ToString below.
+            /// A null Item hashes as 0, although ToString below throws for it.
             /// </summary>
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T1>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T1).Name + " { " + this.Item.ToString() + " } ";
@@ -485,7 +483,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case2);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T2>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T2).Name + " { " + this.Item.ToString() + " } ";
@@ -514,7 +512,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case3);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T3>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T3).Name + " { " + this.Item.ToString() + " } ";
@@ -543,7 +541,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case4);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T4>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T4).Name + " { " + this.Item.ToString() + " } ";
@@ -572,7 +570,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case5);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T5>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T5).Name + " { " + this.Item.ToString() + " } ";
@@ -601,7 +599,7 @@ namespace Lantedor.Media.Common
                 => this.Equals(other as Case6);
 
             public override int GetHashCode()
-                => this.Item.GetHashCode();
+                => EqualityComparer<T6>.Default.GetHashCode(this.Item);
 
             public override string ToString()
                 => typeof(T6).Name + " { " + this.Item.ToString() + " } ";

@@ -127,8 +127,7 @@ namespace Lantedor.Media.Common
             /// </summary>
             public override int GetHashCode()
             {
-                // Throws when Item is null, although Equals accepts null items.
-                return Item.GetHashCode();
+                return EqualityComparer<T1>.Default.GetHashCode(Item);
             }
 
             /// <summary>
@@ -281,8 +280,7 @@ namespace Lantedor.Media.Common
             /// </summary>
             public override int GetHashCode()
             {
-                // Throws when Item is null.
-                return Item.GetHashCode();
+                return EqualityComparer<T1>.Default.GetHashCode(Item);
             }
 
             /// <summary>
@@ -359,8 +357,7 @@ namespace Lantedor.Media.Common
             /// </summary>
             public override int GetHashCode()
             {
-                // Throws when Item is null.
-                return Item.GetHashCode();
+                return EqualityComparer<T2>.Default.GetHashCode(Item);
             }
 
             /// <summary>
@@ -528,8 +525,7 @@ namespace Lantedor.Media.Common
             /// </summary>
             public override int GetHashCode()
             {
-                // Throws when Item is null.
-                return Item.GetHashCode();
+                return EqualityComparer<T1>.Default.GetHashCode(Item);
             }
 
             /// <summary>
@@ -606,8 +602,7 @@ namespace Lantedor.Media.Common
             /// </summary>
             public override int GetHashCode()
             {
-                // Throws when Item is null.
-                return Item.GetHashCode();
+                return EqualityComparer<T2>.Default.GetHashCode(Item);
             }
 
             /// <summary>
@@ -684,8 +679,7 @@ namespace Lantedor.Media.Common
             /// </summary>
             public override int GetHashCode()
             {
-                // Throws when Item is null.
-                return Item.GetHashCode();
+                return EqualityComparer<T3>.Default.GetHashCode(Item);
             }
 
             /// <summary>

@@ -1,5 +1,8 @@
 using System;
 using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Xml;
 using Lantedor.Memory;
 using Lantedor.VideoSurveillance.Common.Definitions;
 using Lantedor.VideoSurveillance.Common.Enumerations;
@@ -26,6 +29,11 @@ namespace Lantedor.Media.Common.Tests
             Assert.True(codec.Supports(new EncodingFormatInfo(EncodingType.H264, NoPayloadAnalysis.None)));
             Assert.True(new SupportedCodec(EncodingType.H264, NoEncoderParameters.Instance).Supports(Video(EncodingType.H264, 3840, 2160)));
             Assert.Throws<ArgumentNullException>(() => new SupportedCodec(EncodingType.H264, null));
+
+            var read = (SupportedCodec)new DataContractSerializer(typeof(SupportedCodec), new[] { typeof(NoEncoderParameters) }).ReadObject(XmlReader.Create(new StringReader(
+                "<SupportedCodec xmlns='http://schemas.datacontract.org/2004/07/Lantedor.Media.Common' xmlns:i='http://www.w3.org/2001/XMLSchema-instance'>" +
+                "<EncoderParameters i:type='NoEncoderParameters'><Resolution><m_height>720</m_height><m_width>1280</m_width></Resolution></EncoderParameters></SupportedCodec>")));
+            Assert.Equal(new Resolution(1280, 720), read.EncoderParameters.Resolution);
         }
 
         [Fact]

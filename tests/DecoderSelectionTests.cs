@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Xml;
 using Xunit;
 
 namespace Lantedor.Media.Common.Tests
@@ -29,6 +32,10 @@ namespace Lantedor.Media.Common.Tests
             var change = new DecodingModeChangeEventArgs(DecoderType.AvCodec, VideoFrameFormat.Iyuv, inquiries);
             Assert.False(change.HandlesDigitalZoom);
             Assert.True(new DecodingModeChangeEventArgs(DecoderType.AmpleyeJpeg2000, VideoFrameFormat.Iyuv, inquiries).HandlesDigitalZoom);
+
+            var read = (DecodingModeChangeEventArgs)new DataContractSerializer(typeof(DecodingModeChangeEventArgs)).ReadObject(XmlReader.Create(new StringReader(
+                "<DecodingModeChangeEventArgs xmlns='http://schemas.datacontract.org/2004/07/Lantedor.Media.Common'><HandlesDigitalZoom>true</HandlesDigitalZoom></DecodingModeChangeEventArgs>")));
+            Assert.True(read.HandlesDigitalZoom);
         }
 
         [Fact]

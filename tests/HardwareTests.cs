@@ -135,6 +135,7 @@ namespace Lantedor.Media.Common.Tests
             Assert.Equal(new BenchmarkResultInfo(new Dictionary<string, int> { ["GTX"] = 100 }), new BenchmarkResultInfo(new Dictionary<string, int> { ["GTX"] = 100 }));
             Assert.NotEqual(new BenchmarkResultInfo(new Dictionary<string, int> { ["GTX"] = 100 }), new BenchmarkResultInfo(new Dictionary<string, int> { ["GTX"] = 5 }));
             Assert.NotEqual(new BenchmarkResultInfo(new Dictionary<string, int> { ["GTX"] = 100 }), new BenchmarkResultInfo(new Dictionary<string, int> { ["RTX"] = 100 }));
+            Assert.Single(new HashSet<BenchmarkResultInfo> { new BenchmarkResultInfo(new Dictionary<string, int> { ["GTX"] = 100 }), new BenchmarkResultInfo(new Dictionary<string, int> { ["GTX"] = 100 }) });
 
             var info = new GpuPerformanceInfo("GTX", EncodingType.H264, 1, 2);
             Assert.Equal(new BenchmarkDataPoint(PerformanceInfoKind.NvidiaDecodeFramerate, info),
@@ -143,6 +144,12 @@ namespace Lantedor.Media.Common.Tests
             Assert.Equal(new HardwareConfiguration(new NvidiaConfiguration("1", new[] { "a", "b" }), true, false),
                 new HardwareConfiguration(new NvidiaConfiguration("1", new[] { "a", "b" }), true, false));
             Assert.NotEqual(new NvidiaConfiguration("1", new[] { "a", "b" }), new NvidiaConfiguration("1", new[] { "b", "a" }));
+            Assert.Single(new HashSet<NvidiaConfiguration> { new NvidiaConfiguration("1", new[] { "a", "b" }), new NvidiaConfiguration("1", new[] { "a", "b" }) });
+
+            BenchmarkData Data(PerformanceInfoKind kind) => new BenchmarkData(new[] { new BenchmarkDataPoint(kind, new GpuPerformanceInfo("GTX", EncodingType.H264, 1, 2)) },
+                new HardwareConfiguration(new NvidiaConfiguration("1", new[] { "a" }), true, false));
+            Assert.Single(new HashSet<BenchmarkData> { Data(PerformanceInfoKind.NvidiaDecodeFramerate), Data(PerformanceInfoKind.NvidiaDecodeFramerate) });
+            Assert.NotEqual(Data(PerformanceInfoKind.NvidiaDecodeFramerate), Data(PerformanceInfoKind.NvidiaRenderFramerate));
         }
     }
 }

@@ -102,6 +102,8 @@ namespace Lantedor.Media.Common.Tests
             Assert.True((Union<int, string>)null == null);
             Assert.False(null == Union<int, string>.Create(7));
             Assert.True(Union<int, string, bool, double>.Create(true) == new Union<int, string, bool, double>.Case3(true));
+            Assert.Equal(4, new HashSet<object> { new Union<string>.Case1(null), new Union<string>.Case1(null), new Union<int, string>.Case2(null),
+                new Union<int, int, string>.Case3(null), new Union<int, string, bool, double>.Case2(null) }.Count);
         }
     }
 

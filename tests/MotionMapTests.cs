@@ -33,6 +33,8 @@ namespace Lantedor.Media.Common.Tests
 
             map.GetRectangle(out Rect rect);
             Assert.Equal(new Rect(3, 2, 3, 3), rect);
+            MapWithMotionAt((5, 1), (9, 3), (2, 6)).GetRectangle(out rect);
+            Assert.Equal(new Rect(2, 1, 7, 5), rect);
 
             map.Flip();
             Assert.Equal(78, map.TotalMotionBlockCount);
@@ -72,6 +74,8 @@ namespace Lantedor.Media.Common.Tests
             Assert.True(read.IsMotion(9, 7));
             Assert.False(read.IsMotion(4, 2));
             Assert.Equal(2, read.TotalMotionBlockCount);
+            Assert.True(read.Equals(map));
+            Assert.True(new MotionMap().Equals(new MotionMap()));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace Lantedor.Media.Common.Hardware
@@ -42,7 +43,8 @@ namespace Lantedor.Media.Common.Hardware
                 return true;
             }
 
-            return Equals(DataPoints, other.DataPoints) &&
+            // The points are compared one by one, in order; two null arrays are equal.
+            return (DataPoints == other.DataPoints || (DataPoints != null && other.DataPoints != null && DataPoints.SequenceEqual(other.DataPoints))) &&
                    Equals(Configuration, other.Configuration);
         }
 
@@ -70,8 +72,8 @@ namespace Lantedor.Media.Common.Hardware
         {
             unchecked
             {
-                // A null member hashes as 0.
-                return ((DataPoints != null ? DataPoints.GetHashCode() : 0) * 397) ^
+                // A null member hashes as 0; the points are hashed in order, as Equals compares them.
+                return ((DataPoints != null ? DataPoints.Aggregate(0, (hash, point) => (hash * 397) ^ (point != null ? point.GetHashCode() : 0)) : 0) * 397) ^
                        (Configuration != null ? Configuration.GetHashCode() : 0);
             }
         }

@@ -44,9 +44,8 @@ namespace Lantedor.Media.Common.Hardware
 
         public override int GetHashCode()
         {
-            // Hash of the dictionary reference, so two results that compare equal can hash
-            // differently.
-            return MaxFrameRatesAt1080PPerCard.GetHashCode();
+            // Combines card names and frame rates in enumeration order, as Equals compares them.
+            return MaxFrameRatesAt1080PPerCard.Aggregate(0, (hash, pair) => unchecked((hash * 397) ^ pair.Key.GetHashCode() ^ pair.Value));
         }
     }
 

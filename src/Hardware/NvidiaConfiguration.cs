@@ -72,7 +72,8 @@ namespace Lantedor.Media.Common.Hardware
         {
             unchecked
             {
-                return ((Gpus != null ? Gpus.GetHashCode() : 0) * 397) ^ (Driver != null ? Driver.GetHashCode() : 0);
+                // Hashes the GPU names in order, as Equals compares them.
+                return ((Gpus != null ? Gpus.Aggregate(0, (hash, gpu) => (hash * 397) ^ (gpu != null ? gpu.GetHashCode() : 0)) : 0) * 397) ^ (Driver != null ? Driver.GetHashCode() : 0);
             }
         }
     }
