@@ -50,17 +50,29 @@ namespace Lantedor.Media.Common
     [DataContract]
     public enum DecoderType
     {
+        [EnumMember]
         None,
+        [EnumMember]
         AvCodecLegacy,
+        [EnumMember]
         Wavelet,
+        [EnumMember]
         GeWavelet,
+        [EnumMember]
         GeJpeg2000,
+        [EnumMember]
         AmpleyeJpeg2000,
+        [EnumMember]
         Nvidia,
+        [EnumMember]
         QuickSync,
+        [EnumMember]
         Omnicast,
+        [EnumMember]
         AvCodec,
+        [EnumMember]
         AvCodecH263,
+        [EnumMember]
         All
     }
 
@@ -91,26 +103,34 @@ namespace Lantedor.Media.Common
     [DataContract]
     public enum VideoFrameFormat
     {
+        [EnumMember]
         None,
 
         // Native formats
+        [EnumMember]
         Iyuv, // YCbCr 4:2:0 planar, vertical order 
+        [EnumMember]
         Bgra, // OpenGL RGBA
 
         /// <summary>
         /// Direct3D RGB
         /// </summary>
+        [EnumMember]
         Bgr24,
 
         /// <summary>
         /// YCbCr 4:2:2
         /// </summary>
+        [EnumMember]
         Yuy2,
         /// <summary>
         /// Nv12 is a full luma plane followed by one interleaved chroma plane.
         /// </summary>
+        [EnumMember]
         Nv12,
+        [EnumMember]
         Yuv422,
+        [EnumMember]
         Yuv444,
     }
 
@@ -129,27 +149,49 @@ namespace Lantedor.Media.Common
     [DataContract]
     public enum DecoderAllocationDecision
     {
+        [EnumMember]
         Accepted,
+        [EnumMember]
         Fallback,
+        [EnumMember]
         Incompatible,
+        [EnumMember]
         Prohibited,
+        [EnumMember]
         Disabled,
+        [EnumMember]
         DecoderNotSupported,
+        [EnumMember]
         DecoderNotSupportedOnDevice,
+        [EnumMember]
         TooManyAllocation,
+        [EnumMember]
         CodecDisabled,
+        [EnumMember]
         InsufficientCapability,
+        [EnumMember]
         InsufficientMemory,
+        [EnumMember]
         MarkedAsUnusable,
+        [EnumMember]
         NotEnoughResources,
+        [EnumMember]
         GpuLoadExceeded,
+        [EnumMember]
         MemoryControllerLoadExceeded,
+        [EnumMember]
         VideoEngineLoadExceeded,
+        [EnumMember]
         ResolutionNotSupported,
+        [EnumMember]
         InsufficientResolution,
+        [EnumMember]
         CodecNotSupported,
+        [EnumMember]
         UnknownError,
+        [EnumMember]
         Unresponsive,
+        [EnumMember]
         OutdatedDriver,
     }
 
@@ -160,30 +202,55 @@ namespace Lantedor.Media.Common
     [DataContract]
     public enum EncodingType
     {
+        [EnumMember]
         None,
+        [EnumMember]
         Mjpeg,
+        [EnumMember]
         Mpeg4,
+        [EnumMember]
         H264,
+        [EnumMember]
         H263,
+        [EnumMember]
         Wavelet,
+        [EnumMember]
         Jpeg2000,
+        [EnumMember]
         AmpleyeJpeg2000,
+        [EnumMember]
         Hevc,
+        [EnumMember]
         Mpeg2,
+        [EnumMember]
         Mxpeg,
+        [EnumMember]
         Mjpeg2000,
+        [EnumMember]
         NonVideoStartId,
+        [EnumMember]
         MpegAudio,
+        [EnumMember]
         G711,
+        [EnumMember]
         G721,
+        [EnumMember]
         Aac,
+        [EnumMember]
         AdpcmMs,
+        [EnumMember]
         Pcm,
+        [EnumMember]
         AudioVideoEndId,
+        [EnumMember]
         Overlay,
+        [EnumMember]
         EncryptionKeys,
+        [EnumMember]
         EncryptedData,
+        [EnumMember]
         Metadata,
+        [EnumMember]
         OnvifAnalytics,
     }
 

@@ -34,6 +34,13 @@ namespace Lantedor.Media.Common.Tests
                 "<SupportedCodec xmlns='http://schemas.datacontract.org/2004/07/Lantedor.Media.Common' xmlns:i='http://www.w3.org/2001/XMLSchema-instance'>" +
                 "<EncoderParameters i:type='NoEncoderParameters'><Resolution><m_height>720</m_height><m_width>1280</m_width></Resolution></EncoderParameters></SupportedCodec>")));
             Assert.Equal(new Resolution(1280, 720), read.EncoderParameters.Resolution);
+
+            var serializer = new DataContractSerializer(typeof(SupportedCodec), new[] { typeof(EncoderParameters) });
+            var stream = new MemoryStream();
+            var h264 = new SupportedCodec(EncodingType.H264, new EncoderParameters(4000, true, 30, new Resolution(1280, 720), -1, 25));
+            serializer.WriteObject(stream, h264);
+            stream.Position = 0;
+            Assert.Equal(h264, serializer.ReadObject(stream));
         }
 
         [Fact]

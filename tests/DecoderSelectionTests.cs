@@ -36,6 +36,15 @@ namespace Lantedor.Media.Common.Tests
             var read = (DecodingModeChangeEventArgs)new DataContractSerializer(typeof(DecodingModeChangeEventArgs)).ReadObject(XmlReader.Create(new StringReader(
                 "<DecodingModeChangeEventArgs xmlns='http://schemas.datacontract.org/2004/07/Lantedor.Media.Common'><HandlesDigitalZoom>true</HandlesDigitalZoom></DecodingModeChangeEventArgs>")));
             Assert.True(read.HandlesDigitalZoom);
+
+            var serializer = new DataContractSerializer(typeof(DecodingModeChangeEventArgs));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, new DecodingModeChangeEventArgs(DecoderType.AvCodec, VideoFrameFormat.Nv12, inquiries));
+            stream.Position = 0;
+            read = (DecodingModeChangeEventArgs)serializer.ReadObject(stream);
+            Assert.Equal(VideoFrameFormat.Nv12, read.FrameFormat);
+            Assert.Equal(DecoderAllocationDecision.GpuLoadExceeded, read.Inquiries.Decisions[0].DecisionLog.Decision);
+            Assert.Equal(DecoderType.AvCodec, read.Inquiries.SelectedDecoderType);
         }
 
         [Fact]
