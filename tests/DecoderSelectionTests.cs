@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization;
-using System.Xml;
 using Xunit;
 
 namespace Lantedor.Media.Common.Tests
@@ -33,15 +32,12 @@ namespace Lantedor.Media.Common.Tests
             Assert.False(change.HandlesDigitalZoom);
             Assert.True(new DecodingModeChangeEventArgs(DecoderType.AmpleyeJpeg2000, VideoFrameFormat.Iyuv, inquiries).HandlesDigitalZoom);
 
-            var read = (DecodingModeChangeEventArgs)new DataContractSerializer(typeof(DecodingModeChangeEventArgs)).ReadObject(XmlReader.Create(new StringReader(
-                "<DecodingModeChangeEventArgs xmlns='http://schemas.datacontract.org/2004/07/Lantedor.Media.Common'><HandlesDigitalZoom>true</HandlesDigitalZoom></DecodingModeChangeEventArgs>")));
-            Assert.True(read.HandlesDigitalZoom);
-
             var serializer = new DataContractSerializer(typeof(DecodingModeChangeEventArgs));
             var stream = new MemoryStream();
-            serializer.WriteObject(stream, new DecodingModeChangeEventArgs(DecoderType.AvCodec, VideoFrameFormat.Nv12, inquiries));
+            serializer.WriteObject(stream, new DecodingModeChangeEventArgs(DecoderType.AmpleyeJpeg2000, VideoFrameFormat.Nv12, inquiries));
             stream.Position = 0;
-            read = (DecodingModeChangeEventArgs)serializer.ReadObject(stream);
+            var read = (DecodingModeChangeEventArgs)serializer.ReadObject(stream);
+            Assert.True(read.HandlesDigitalZoom);
             Assert.Equal(VideoFrameFormat.Nv12, read.FrameFormat);
             Assert.Equal(DecoderAllocationDecision.GpuLoadExceeded, read.Inquiries.Decisions[0].DecisionLog.Decision);
             Assert.Equal(DecoderType.AvCodec, read.Inquiries.SelectedDecoderType);
