@@ -167,6 +167,6 @@ namespace Lantedor.Media.Common
         /// Declared after First, so static initialization order guarantees First already exists
         /// when this reads its number.
         /// </summary>
-        private static int s_globalGenerationGenerator = (int) Generation.First.m_generationNumber;
+        private static int s_globalGenerationGenerator = First.m_generationNumber;
     }
 }

@@ -19,8 +19,7 @@ namespace Lantedor.Media.Common
             {
                 if (asList.Count != 1)
                 {
-                    IStreamAdditionalInfo content = new StreamAdditionalInfoCollection(asList);
-                    return content;
+                    return new StreamAdditionalInfoCollection(asList);
                 }
 
                 return asList.First();
