@@ -21,20 +21,20 @@ namespace Lantedor.Media.Common
             // The source layout comes from the frame's own decoded data, so its real strides and
             // offsets are used and only missing values are computed. The internal frame data is
             // disposed as soon as the layout has been read.
-            List<Tuple<int, int>> planes;
+            List<Tuple<int, int>> sourcePlanes;
             using (var internalFrameData = videoFrame.GetInternalFrameData())
             {
-                planes = GetPlanes(internalFrameData, out int requiredDataSize);
-                Source = new FrameScaleInfo(sourceEncoding, videoFrame.Format, videoFrame.Size.ToResolution(), planes, requiredDataSize);
+                sourcePlanes = GetPlanes(internalFrameData, out int sourceDataSize);
+                Source = new FrameScaleInfo(sourceEncoding, videoFrame.Format, videoFrame.Size.ToResolution(), sourcePlanes, sourceDataSize);
             }
 
             // The target has no buffer yet, so its whole layout is computed from the format and
             // resolution, using default aligned strides.
-            var planes2 = GetPlanes(
+            var targetPlanes = GetPlanes(
                 targetFormat,
                 targetResolution,
-                out int requiredDataSize2);
-            Target = new FrameScaleInfo(targetEncoding, targetFormat, targetResolution, planes2, requiredDataSize2);
+                out int targetDataSize);
+            Target = new FrameScaleInfo(targetEncoding, targetFormat, targetResolution, targetPlanes, targetDataSize);
         }
 
         public FrameScaleInfo Source { get; }

@@ -242,33 +242,34 @@ namespace Lantedor.Media.Common
         public void GetRectangle(out Rect rect)
         {
             // find the biggest motion rectangle in the map
-            int point1 = -1;
-            int point2 = -1;
-            int column1 = int.MaxValue;
-            int column2 = -1;
-            // Scans in row-major order, so point1 is the first set cell and point2 the last, which
-            // bound the rows; the columns are the smallest and largest of any set cell.
+            int firstMotionIndex = -1;
+            int lastMotionIndex = -1;
+            int leftColumn = int.MaxValue;
+            int rightColumn = -1;
+            // Scans in row-major order, so firstMotionIndex is the first set cell and
+            // lastMotionIndex the last, which bound the rows; the columns are the smallest and
+            // largest of any set cell.
             for (int index = 0, numberOfBlocks = TotalBlockCount; index < numberOfBlocks; index++)
             {
                 if (m_bitArray.Get(index))
                 {
-                    if (point1 == -1)
+                    if (firstMotionIndex == -1)
                     {
-                        point1 = index;
+                        firstMotionIndex = index;
                     }
 
-                    point2 = index;
-                    column1 = Math.Min(column1, index % Width);
-                    column2 = Math.Max(column2, index % Width);
+                    lastMotionIndex = index;
+                    leftColumn = Math.Min(leftColumn, index % Width);
+                    rightColumn = Math.Max(rightColumn, index % Width);
                 }
             }
 
             // With no motion every coordinate stays 0; Width must be non-zero whenever a bit is
             // set or the division throws.
-            int x = point1 != -1 ? column1 : 0;
-            int x2 = point2 != -1 ? column2 : 0;
-            int y = point1 != -1 ? point1 / Width : 0;
-            int y2 = point2 != -1 ? point2 / Width : 0;
+            int x = firstMotionIndex != -1 ? leftColumn : 0;
+            int x2 = lastMotionIndex != -1 ? rightColumn : 0;
+            int y = firstMotionIndex != -1 ? firstMotionIndex / Width : 0;
+            int y2 = lastMotionIndex != -1 ? lastMotionIndex / Width : 0;
 
             // The rectangle is the bounding box of all motion cells.
             rect = new Rect(new Point(x, y), new Point(x2, y2));
